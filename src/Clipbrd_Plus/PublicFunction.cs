@@ -2,6 +2,7 @@ using NHotkey;
 using NHotkey.Wpf;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
@@ -73,8 +74,14 @@ namespace Clipbrd_Plus
             }
         }
 
+        //修改配置
         public static void ReviseConfig(string key,string value)
         {
+            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove(key);
+            config.AppSettings.Settings.Add(key, value);
+            config.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         //显示快捷键
@@ -351,7 +358,11 @@ namespace Clipbrd_Plus
         {
             if (connection.State != System.Data.ConnectionState.Open)
             {
+                //首次使用前建立文件夹与数据表
+                Directory.CreateDirectory(Path.GetDirectoryName(DbPath));
+                Directory.CreateDirectory(ImgPath);
                 connection.Open();
+                ExecuteNonQuery("create table if not exists history (num INTEGER PRIMARY KEY, type TEXT, content TEXT, time TEXT, program TEXT, pinned TEXT)");
             }
         }
         // 执行SQL语句 
@@ -369,10 +380,14 @@ namespace Clipbrd_Plus
             }
         }
         // 读取SQL数据 
-        public static void ExecuteQuery(String sql)
+        public static DataTable ExecuteQuery(String sql)
         {
+            DataTable table = new DataTable();
+            foreach (string column in new[] { "num", "text", "time", "program", "pinned" })
+            {
+                table.Columns.Add(column);
+            }
             Open(SqLiteConnection);
-            using (SqLiteConnection)
             {
                 using (SQLiteCommand command = SqLiteConnection.CreateCommand())
                 {
@@ -387,7 +402,7 @@ namespace Clipbrd_Plus
                         dynamic content = null;
                         try
                         {
-                            content = reader.GetBlob(2, false);
+                            content = reader.GetValue(2);
                         }
                         catch (Exception exc)
                         {
@@ -397,7 +412,7 @@ namespace Clipbrd_Plus
                         switch (type)
                         {
                             case "TEXT":
-                                showText = Convert.ToString(content);
+                                showText = SqlRebuild((string)Convert.ToString(content));
                                 break;
                             case "IMG":
                                 showText = "Img|" + content.ToString();
@@ -412,9 +427,11 @@ namespace Clipbrd_Plus
                         var time = Convert.ToDateTime(reader.GetString(3)).ToString();
                         var program = reader.GetString(4);
                         var pinned = reader.GetString(5);
+                        table.Rows.Add(num, showText, time, program, pinned);
                     }
                 }    
             }
+            return table;
         }
 
         //保存图片到本地

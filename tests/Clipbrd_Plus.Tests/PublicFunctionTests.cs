@@ -1,0 +1,53 @@
+using System.Configuration;
+using System.Data;
+using System.Windows.Input;
+using Xunit;
+
+namespace Clipbrd_Plus.Tests
+{
+    public class PublicFunctionTests
+    {
+        [Fact]
+        public void Text2KeyReadsTheKeyOfAStoredHotkey()
+        {
+            Assert.Equal(Key.H, PublicFunction.Text2Key("Ctrl+H|251"));
+            Assert.Equal(Key.None, PublicFunction.Text2Key(null));
+        }
+
+        [Fact]
+        public void SqlRebuildGivesBackWhatSqlCleanChanged()
+        {
+            string text = "it's; f(x) xp_cmd sp_who 0x1F";
+            Assert.Equal(text, PublicFunction.SqlRebuild(PublicFunction.SqlClean(text)));
+        }
+
+        [Fact]
+        public void HistoryComesBackAsItWasCopied()
+        {
+            string text = "it's (a) test; 0x1";
+            PublicFunction.ExecuteNonQuery("delete from history");
+            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values ('TEXT', '" + PublicFunction.SqlClean(text) + "', '2026-12-10 15:00:00', 'C:\\note.exe', '0')");
+            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values ('IMG', 'C:\\picture\\1.jpg', '2026-12-10 15:01:00', '', '0')");
+
+            DataTable rows = PublicFunction.ExecuteQuery("select * from history order by num");
+            Assert.Equal(text, rows.Rows[0]["text"]);
+            Assert.Equal("C:\\note.exe", rows.Rows[0]["program"]);
+            Assert.Equal("Img|C:\\picture\\1.jpg", rows.Rows[1]["text"]);
+
+            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values ('FILE', 'C:\\a.txt', '2026-12-10 15:02:00', '', '0')");
+            rows = PublicFunction.ExecuteQuery("select * from history order by num desc");
+            Assert.Equal(3, rows.Rows.Count);
+            Assert.Equal("File|C:\\a.txt", rows.Rows[0]["text"]);
+        }
+
+        [Fact]
+        public void ReviseConfigAddsAndReplacesASetting()
+        {
+            PublicFunction.ReviseConfig("CBP_Test", "Ctrl+H|251");
+            Assert.Equal("Ctrl+H|251", ConfigurationManager.AppSettings["CBP_Test"]);
+            PublicFunction.ReviseConfig("CBP_Test", "Alt+J|153");
+            //Mono 的 RefreshSection 不重新载入 appSettings：从保存的配置读回
+            Assert.Equal("Alt+J|153", ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings["CBP_Test"].Value);
+        }
+    }
+}
