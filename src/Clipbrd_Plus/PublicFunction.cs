@@ -118,10 +118,12 @@ namespace Clipbrd_Plus
                         text = null;
                         break;
                 }
-                int ekey = Convert.ToInt32(e.Key);
+                //按住 Alt 时按键在 SystemKey 中
+                Key key = e.Key == Key.System ? e.SystemKey : e.Key;
+                int ekey = Convert.ToInt32(key);
                 if (ekey < 116 || ekey > 121 && ekey != 156)
                 {
-                    text += "+" + e.Key.ToString();
+                    text += "+" + key.ToString();
                     MyVariable.Variable.HotKeyCode = flag.ToString() + ekey.ToString();
                     return text;
                 }
