@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -81,25 +82,25 @@ namespace Clipbrd_Plus
                 type = "IMG";
                 content = PublicFunction.ImgPath + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg";
                 PublicFunction.SaveImageToJpeg(Clipboard.GetImage(), 100, content);
-                content = content.Replace("'", "''");
             }
             else if (Clipboard.ContainsFileDropList())
             {
                 type = "FILE";
-                content = string.Join("|", Clipboard.GetFileDropList().Cast<string>()).Replace("'", "''");
+                content = string.Join("|", Clipboard.GetFileDropList().Cast<string>());
             }
             else if (Clipboard.ContainsText())
             {
                 type = "TEXT";
-                content = PublicFunction.SqlClean(Clipboard.GetText());
+                content = Clipboard.GetText();
             }
             else
             {
                 return;
             }
             string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            string program = ForegroundProgram().Replace("'", "''");
-            PublicFunction.ExecuteNonQuery(string.Format("insert into history (type, content, time, program, pinned) values ('{0}', '{1}', '{2}', '{3}', '0')", type, content, time, program));
+            string program = ForegroundProgram();
+            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values (@type, @content, @time, @program, '0')",
+                new SQLiteParameter("@type", type), new SQLiteParameter("@content", content), new SQLiteParameter("@time", time), new SQLiteParameter("@program", program));
         }
 
         //复制来源程序的路径，Windows 拒绝时为空

@@ -368,7 +368,7 @@ namespace Clipbrd_Plus
             }
         }
         // 执行SQL语句 
-        public static void ExecuteNonQuery(string sql)
+        public static void ExecuteNonQuery(string sql, params SQLiteParameter[] parameters)
         {
             Open(SqLiteConnection);
             using (SQLiteTransaction transaction = SqLiteConnection.BeginTransaction())
@@ -376,6 +376,7 @@ namespace Clipbrd_Plus
                 using (SQLiteCommand command = SqLiteConnection.CreateCommand())
                 {
                     command.CommandText = sql;
+                    command.Parameters.AddRange(parameters);
                     command.ExecuteNonQuery();
                 }
                 transaction.Commit();
@@ -414,7 +415,7 @@ namespace Clipbrd_Plus
                         switch (type)
                         {
                             case "TEXT":
-                                showText = SqlRebuild((string)Convert.ToString(content));
+                                showText = Convert.ToString(content);
                                 break;
                             case "IMG":
                                 showText = "Img|" + content.ToString();

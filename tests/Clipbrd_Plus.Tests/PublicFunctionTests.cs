@@ -1,5 +1,6 @@
 using System.Configuration;
 using System.Data;
+using System.Data.SQLite;
 using System.Windows.Input;
 using Xunit;
 
@@ -15,29 +16,32 @@ namespace Clipbrd_Plus.Tests
         }
 
         [Fact]
-        public void SqlRebuildGivesBackWhatSqlCleanChanged()
-        {
-            string text = "it's; f(x) xp_cmd sp_who 0x1F";
-            Assert.Equal(text, PublicFunction.SqlRebuild(PublicFunction.SqlClean(text)));
-        }
-
-        [Fact]
         public void HistoryComesBackAsItWasCopied()
         {
             string text = "it's (a) test; 0x1";
+            string fullWidth = "全角（括号）；分号 and ''two''";
             PublicFunction.ExecuteNonQuery("delete from history");
-            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values ('TEXT', '" + PublicFunction.SqlClean(text) + "', '2026-12-10 15:00:00', 'C:\\note.exe', '0')");
-            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values ('IMG', 'C:\\picture\\1.jpg', '2026-12-10 15:01:00', '', '0')");
+            Insert("TEXT", text, "2026-12-10 15:00:00", "C:\\note.exe");
+            Insert("IMG", "C:\\picture\\1.jpg", "2026-12-10 15:01:00", "");
+            Insert("TEXT", fullWidth, "2026-12-10 15:01:30", "");
 
             DataTable rows = PublicFunction.ExecuteQuery("select * from history order by num");
             Assert.Equal(text, rows.Rows[0]["text"]);
             Assert.Equal("C:\\note.exe", rows.Rows[0]["program"]);
             Assert.Equal("Img|C:\\picture\\1.jpg", rows.Rows[1]["text"]);
+            Assert.Equal(fullWidth, rows.Rows[2]["text"]);
 
-            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values ('FILE', 'C:\\a.txt', '2026-12-10 15:02:00', '', '0')");
+            Insert("FILE", "C:\\a.txt", "2026-12-10 15:02:00", "");
             rows = PublicFunction.ExecuteQuery("select * from history order by num desc");
-            Assert.Equal(3, rows.Rows.Count);
+            Assert.Equal(4, rows.Rows.Count);
             Assert.Equal("File|C:\\a.txt", rows.Rows[0]["text"]);
+        }
+
+        //与 App 记录剪贴板时相同的参数化插入
+        private static void Insert(string type, string content, string time, string program)
+        {
+            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values (@type, @content, @time, @program, '0')",
+                new SQLiteParameter("@type", type), new SQLiteParameter("@content", content), new SQLiteParameter("@time", time), new SQLiteParameter("@program", program));
         }
 
         [Fact]
