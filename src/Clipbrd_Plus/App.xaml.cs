@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -98,9 +97,7 @@ namespace Clipbrd_Plus
                 return;
             }
             string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            string program = ForegroundProgram();
-            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values (@type, @content, @time, @program, '0')",
-                new SQLiteParameter("@type", type), new SQLiteParameter("@content", content), new SQLiteParameter("@time", time), new SQLiteParameter("@program", program));
+            PublicFunction.AddHistory(type, content, time, ForegroundProgram());
         }
 
         //复制来源程序的路径，Windows 拒绝时为空

@@ -382,6 +382,12 @@ namespace Clipbrd_Plus
                 transaction.Commit();
             }
         }
+        // 记录一条历史
+        public static void AddHistory(string type, string content, string time, string program)
+        {
+            ExecuteNonQuery("insert into history (type, content, time, program, pinned) values (@type, @content, @time, @program, '0')",
+                new SQLiteParameter("@type", type), new SQLiteParameter("@content", content), new SQLiteParameter("@time", time), new SQLiteParameter("@program", program));
+        }
         // 读取SQL数据 
         public static DataTable ExecuteQuery(String sql)
         {

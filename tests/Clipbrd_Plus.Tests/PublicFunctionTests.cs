@@ -1,6 +1,5 @@
 using System.Configuration;
 using System.Data;
-using System.Data.SQLite;
 using System.Windows.Input;
 using Xunit;
 
@@ -21,9 +20,9 @@ namespace Clipbrd_Plus.Tests
             string text = "it's (a) test; 0x1";
             string fullWidth = "全角（括号）；分号 and ''two''";
             PublicFunction.ExecuteNonQuery("delete from history");
-            Insert("TEXT", text, "2026-12-10 15:00:00", "C:\\note.exe");
-            Insert("IMG", "C:\\picture\\1.jpg", "2026-12-10 15:01:00", "");
-            Insert("TEXT", fullWidth, "2026-12-10 15:01:30", "");
+            PublicFunction.AddHistory("TEXT", text, "2026-12-10 15:00:00", "C:\\note.exe");
+            PublicFunction.AddHistory("IMG", "C:\\picture\\1.jpg", "2026-12-10 15:01:00", "");
+            PublicFunction.AddHistory("TEXT", fullWidth, "2026-12-10 15:01:30", "");
 
             DataTable rows = PublicFunction.ExecuteQuery("select * from history order by num");
             Assert.Equal(text, rows.Rows[0]["text"]);
@@ -31,17 +30,10 @@ namespace Clipbrd_Plus.Tests
             Assert.Equal("Img|C:\\picture\\1.jpg", rows.Rows[1]["text"]);
             Assert.Equal(fullWidth, rows.Rows[2]["text"]);
 
-            Insert("FILE", "C:\\a.txt", "2026-12-10 15:02:00", "");
+            PublicFunction.AddHistory("FILE", "C:\\a.txt", "2026-12-10 15:02:00", "");
             rows = PublicFunction.ExecuteQuery("select * from history order by num desc");
             Assert.Equal(4, rows.Rows.Count);
             Assert.Equal("File|C:\\a.txt", rows.Rows[0]["text"]);
-        }
-
-        //与 App 记录剪贴板时相同的参数化插入
-        private static void Insert(string type, string content, string time, string program)
-        {
-            PublicFunction.ExecuteNonQuery("insert into history (type, content, time, program, pinned) values (@type, @content, @time, @program, '0')",
-                new SQLiteParameter("@type", type), new SQLiteParameter("@content", content), new SQLiteParameter("@time", time), new SQLiteParameter("@program", program));
         }
 
         [Fact]
