@@ -121,7 +121,7 @@ namespace Clipbrd_Plus
                 //按住 Alt 时按键在 SystemKey 中
                 Key key = e.Key == Key.System ? e.SystemKey : e.Key;
                 int ekey = Convert.ToInt32(key);
-                if (ekey < 116 || ekey > 121 && ekey != 156)
+                if (key < Key.LeftShift || key > Key.RightAlt && key != Key.System)
                 {
                     text += "+" + key.ToString();
                     MyVariable.Variable.HotKeyCode = flag.ToString() + ekey.ToString();
