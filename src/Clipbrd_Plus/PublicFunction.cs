@@ -19,15 +19,13 @@ namespace Clipbrd_Plus
         //获取屏幕宽度
         public static int GetScreenWidth()
         {
-            int ScreenWidth = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size.Width;
-            return ScreenWidth;
+            return System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size.Width;
         }
 
         //获取屏幕高度
         public static int GetScreenHeight()
         {
-            int ScreenHeight = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size.Height;
-            return ScreenHeight;
+            return System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Size.Height;
         }
 
         //查找窗口-关闭窗口
@@ -150,9 +148,7 @@ namespace Clipbrd_Plus
                 {
                     var theFlag = tempKey.Substring(symbolIndex + 1, tempKey.Length - symbolIndex - 1);
                     int hotKeyFlag = Convert.ToInt32(theFlag.Substring(0, 1));
-                    var hotKeyStr = theFlag.Substring(1, theFlag.Length - 1);
-                    var hotKeyInt = Convert.ToInt32(hotKeyStr);
-                    Key shortcutKey = (Key)hotKeyInt;
+                    Key shortcutKey = (Key)Convert.ToInt32(theFlag.Substring(1, theFlag.Length - 1));
                     switch (hotKeyFlag)
                     {
                         case 1:
@@ -238,9 +234,7 @@ namespace Clipbrd_Plus
             {
                 var symbolIndex = str.IndexOf("|");
                 var strFlag = str.Substring(symbolIndex + 2, str.Length - symbolIndex - 2);
-                int i = Convert.ToInt32(strFlag);
-                Key shortcutKey = (Key)i;
-                return shortcutKey;
+                return (Key)Convert.ToInt32(strFlag);
             }
             return Key.None;
         }
@@ -248,8 +242,7 @@ namespace Clipbrd_Plus
         //热键响应
         public static void ResponseHotkey(object sender, HotkeyEventArgs e)
         {
-            string strName = e.Name;
-            switch (strName)
+            switch (e.Name)
             {
                 case "CBP_ShowSet":
                     ShowSetting();
@@ -287,8 +280,7 @@ namespace Clipbrd_Plus
             {
                 foreach (Window item in Application.Current.Windows)
                 {
-                    string str = item.Title;
-                    if (str != null && str == "Clipboard Plus Setting")
+                    if (item.Title == "Clipboard Plus Setting")
                     {
                         item.Activate();
                     }
@@ -309,8 +301,7 @@ namespace Clipbrd_Plus
             {
                 foreach (Window item in Application.Current.Windows)
                 {
-                    string str = item.Title;
-                    if (str != null && str == "history")
+                    if (item.Title == "history")
                     {
                         item.ShowInTaskbar = true;
                         item.Activate();
@@ -331,8 +322,7 @@ namespace Clipbrd_Plus
             {
                 foreach (Window item in Application.Current.Windows)
                 {
-                    string str = item.Title;
-                    if (str != null && str == "history")
+                    if (item.Title == "history")
                     {
                         item.ShowInTaskbar = false;
                         item.Activate();
