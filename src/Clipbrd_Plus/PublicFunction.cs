@@ -398,14 +398,14 @@ namespace Clipbrd_Plus
                         string num = reader.GetInt32(0).ToString();
                         string type = reader.GetString(1);
                         //Text或Img
-                        dynamic content = null;
+                        object content = null;
                         try
                         {
                             content = reader.GetValue(2);
                         }
                         catch (Exception exc)
                         {
-                            content = "Error|" + exc.Message.ToString();
+                            content = "Error|" + exc.Message;
                         }
                         string showText = null;
                         switch (type)
