@@ -310,8 +310,8 @@ namespace Clipbrd_Plus
             }
             else
             {
-                history set = new history() { WindowStartupLocation = WindowStartupLocation.CenterScreen ,ShowInTaskbar = true};
-                set.Show();
+                history historyWin = new history() { WindowStartupLocation = WindowStartupLocation.CenterScreen ,ShowInTaskbar = true};
+                historyWin.Show();
             }
         }
 
@@ -332,12 +332,12 @@ namespace Clipbrd_Plus
             }
             else
             {
-                history set = new history() { WindowStartupLocation = WindowStartupLocation.Manual };
-                set.Left = x - set.Width;
-                set.Top = y - set.Height;
-                set.ShowInTaskbar = false;
-                set.Show();
-                set.Topmost = true;
+                history historyWin = new history() { WindowStartupLocation = WindowStartupLocation.Manual };
+                historyWin.Left = x - historyWin.Width;
+                historyWin.Top = y - historyWin.Height;
+                historyWin.ShowInTaskbar = false;
+                historyWin.Show();
+                historyWin.Topmost = true;
                 MyVariable.Variable.TempLoadedHistory = true;
             }
         }
